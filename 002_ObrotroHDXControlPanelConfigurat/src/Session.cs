@@ -19,7 +19,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration
                 try
                 {
 
-                    return CtxWsAPI.GetCurrentSessionId();
+                    return CtxWsApiInterop.CtxWSGetCurrentSessionId();
                 }
                 catch (Exception ex)
                 {
@@ -37,7 +37,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration
             {
                 try
                 {
-                    return CtxWsAPI.IsICASession();
+                    return CtxWsApiInterop.CtxWSIsIcaSession();
                 }
                 catch (Exception ex)
                 {

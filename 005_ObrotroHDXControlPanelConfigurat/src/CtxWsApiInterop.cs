@@ -64,7 +64,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration
         /// Returns 1 when the native read succeeds and 0 when it fails. The native call sets
         /// bytesReturned, so the caller sees the byte count through the ref argument.
         /// </summary>
-        public static uint CtxWSGetVirtualDataFromChannel(IntPtr handle, byte[] buffer, ref uint bytesReturned)
+        public static uint CtxWSGetVirtualDataFromChannel(IntPtr handle, ref byte[] buffer, ref uint bytesReturned)
         {
             bool IsCallSuccessful = false;
             IntPtr tempBuffer = IntPtr.Zero;
@@ -89,6 +89,22 @@ namespace Obrotro.HDX.ControlPanel.Configuration
             // library's own free function rather than a Marshal free method.
             FreeUnmanagedMemory(tempBuffer);
             return 1;
+        }
+
+        /// <summary>
+        /// Indicates if the virtual channel opens in this session and answers its data.
+        /// </summary>
+        /// <param name="vcName">Virtual Channel Name</param>
+        /// <param name="details">the data the channel answers</param>
+        /// <returns></returns>
+        public static bool IsVCPresent(string vcName, out byte[] details)
+        {
+            details = null;
+            uint bytesReturned = 0;
+            IntPtr handle = CtxWSVirtualChannelOpen(IntPtr.Zero, CtxWSGetCurrentSessionId(), vcName);
+            if (handle == IntPtr.Zero)
+                return false;
+            return CtxWSGetVirtualDataFromChannel(handle, ref details, ref bytesReturned) == 1;
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using Obrotro.HDX.ControlPanel.Configuration.Helper;
 
 namespace Obrotro.HDX.ControlPanel.Configuration.VC
@@ -28,7 +29,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
 				ctxAudioPerf.StartInfo.RedirectStandardOutput = true;
 				ctxAudioPerf.StartInfo.UseShellExecute = false;
 				ctxAudioPerf.StartInfo.CreateNoWindow = true;
-				ctxAudioPerf.StartInfo.FileName = @"Resources\ctxaudioperf.exe";
+				ctxAudioPerf.StartInfo.FileName = Path.Combine( "Resources", "ctxaudioperf.exe" );
 				ctxAudioPerf.OutputDataReceived += new DataReceivedEventHandler( ctxaudioperf_OutputDataReceived );
 				ctxAudioPerf.Start();
 				ctxAudioPerf.BeginOutputReadLine();

@@ -86,7 +86,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
                 }
 
                 if (vcInternalName != null)
-                    hasVirtualChannel = CtxWsAPI.IsVCPresent(vcInternalName, out vcInternalDetails);
+                    hasVirtualChannel = CtxWsApiInterop.IsVCPresent(vcInternalName, out vcInternalDetails);
 
                 if (serviceName != null)
                 {

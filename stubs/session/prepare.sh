@@ -1,0 +1,10 @@
+#!/bin/bash
+# Prepares the sample session: copies its registry (what the session host writes) to where env.sh points
+# Mono (LocalMachine under $HOME/.hdx-session/registry) and into the user's hive (~/.mono/registry/CurrentUser).
+# Run again to reset the session's registry state.
+set -e
+here="$(cd "$(dirname "$0")" && pwd)"
+rm -rf "$HOME/.hdx-session/registry"
+mkdir -p "$HOME/.hdx-session/registry" "$HOME/.mono/registry/CurrentUser"
+cp -r "$here/registry/LocalMachine" "$HOME/.hdx-session/registry/"
+cp -r "$here/registry/CurrentUser/." "$HOME/.mono/registry/CurrentUser/"
