@@ -102,6 +102,10 @@ namespace Obrotro.HDX.ControlPanel.Configuration
 
             lock (vcLock)
             {
+                // With no counter to sample, detection ends and no branch repeater is active.
+                if (compressionCounter == null)
+                    detectingBranchRepeater = false;
+
                 if (detectingBranchRepeater)
                 {
                     compressionLevel = compressionCounter.NextValue();

@@ -17,7 +17,7 @@ namespace Obrotro.HDX.ControlPanel.Console
             Application.SetCompatibleTextRenderingDefault(false);
 
             // If not in a session, exit
-            if (!Configuration.CtxWsAPI.IsICASession())
+            if (!Configuration.CtxWsApiInterop.CtxWSIsIcaSession())
             {
                 MessageBox.Show(Properties.Resources.NOT_IN_SESSION, Properties.Resources.APP_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;

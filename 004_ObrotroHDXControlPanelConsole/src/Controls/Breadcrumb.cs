@@ -59,8 +59,6 @@ namespace Obrotro.HDX.ControlPanel.Console.Controls
 
                     stack.Push(link);
 
-                    flowPanel.Controls.Add(link);
-
                     parent = parent.Parent;
                 }
 

@@ -125,10 +125,10 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
 
         private void linkSystemVerifier_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            // Both paths are relative, so they resolve against the process working directory.
+            // Both paths are relative (Path.Combine), so they resolve against the working directory.
             Process runVerifier = new Process();
-            runVerifier.StartInfo.FileName = @"Resources\System_Verifier\EvnoTec.exe";
-            runVerifier.StartInfo.Arguments = @"-CResources\System_Verifier\flash.ctv";
+            runVerifier.StartInfo.FileName = System.IO.Path.Combine("Resources", "System_Verifier", "EvnoTec.exe");
+            runVerifier.StartInfo.Arguments = "-C" + System.IO.Path.Combine("Resources", "System_Verifier", "flash.ctv");
             runVerifier.Start();
 
             // Blocks the UI thread until the verifier exits, so the console stops responding
