@@ -18,6 +18,7 @@ namespace Tests
         readonly List<string> boxes = new List<string>();
         MainForm form;
         Timer timer = new Timer();
+        int width;
 
         public EvnoTecTests()
         {
@@ -32,6 +33,16 @@ namespace Tests
             key.SetValue("Version", "6.5");
             key.DeleteValue("Absent", false);
             key.Close();
+            // Every message box EvnoTec opens is recorded and answered with Yes (OK boxes just close).
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    boxes.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                    box.DialogResult = DialogResult.Yes;
+                }
+            };
         }
 
         public void Dispose()
@@ -84,22 +95,22 @@ namespace Tests
             return path;
         }
 
-        // Starts EvnoTec as Program.Main does and shows the form; every message box it opens is
-        // recorded and answered with Yes (OK boxes just close) until the test ends.
+        // A configuration with only the given sections; its one message is a warning.
+        string Plain(string sections)
+        {
+            return Write("plain.ctv", "<Configuration><Variables><V><Name>$(InstallDir)</Name><Value>" + dir + "</Value></V></Variables>" +
+                "<Messages><M><Text>Not there.</Text><Type>Warning</Type></M></Messages>" + sections + "</Configuration>");
+        }
+
+        // Starts EvnoTec as Program.Main does and shows the form (as wide as width, when set),
+        // answering its message boxes until the test ends.
         void Run(params string[] args)
         {
             CommandLine commandLine = new CommandLine();
             Assert.True(commandLine.Process(args));
             form = new MainForm(ref commandLine);
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
-                {
-                    boxes.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                    box.DialogResult = DialogResult.Yes;
-                }
-            };
+            if (width > 0)
+                form.Width = width;
             timer.Start();
             form.Show();
             Application.DoEvents();
@@ -168,6 +179,58 @@ namespace Tests
             Assert.StartsWith("6 total issue(s) were detected:", boxes.Single());
             Assert.Contains("    Error = 4\n", boxes[0]);
             Assert.Contains("    Warning = 2\n", boxes[0]);
+        }
+
+        [Fact]
+        public void KeyEntriesReportAFoundKeyAndAMissingOne()
+        {
+            Run("-C" + Plain("<Registry><R><Name>HKEY_LOCAL_MACHINE\\SOFTWARE\\EvnoTecTest</Name><Part>Key</Part><Message>M</Message></R>" +
+                "<R><Name>HKEY_LOCAL_MACHINE\\SOFTWARE\\EvnoTecNoSuchKey</Name><Part>Key</Part><Message>M</Message></R></Registry>"));
+
+            Assert.Contains("\tHKEY_LOCAL_MACHINE\\SOFTWARE\\EvnoTecTest [REQUIRED]\n", Report);
+            Assert.Contains("\tHKEY_LOCAL_MACHINE\\SOFTWARE\\EvnoTecNoSuchKey [KEY NOT FOUND] Not there.\n", Report);
+            Assert.Single(Field<ListView>("IssuesListView").Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == "Warning");
+            Assert.StartsWith("1 total issue(s) were detected:", boxes.Single());
+            Assert.Contains("    Warning = 1\n", boxes[0]);
+        }
+
+        [Fact]
+        public void ProcessesThatExitDuringTheCheckDoNotStopTheRun()
+        {
+            string ctv = Plain("<Processes>" + string.Concat(Enumerable.Repeat("<P><Name>EvnoTecNoSuchProcess</Name><Message>M</Message></P>", 20)) + "</Processes>");
+            bool done = false;
+            System.Threading.Thread churn = new System.Threading.Thread(() => { while (!done) Process.Start("true").WaitForExit(); });
+            churn.Start();
+            try
+            {
+                for (int run = 0; run < 5; run++)
+                {
+                    string file = Path.Combine(dir, "run" + run + ".txt");
+                    Run("-C" + ctv, "-F" + file, "-A");
+                    Assert.Contains("EvnoTecNoSuchProcess [NOT RUNNING]", File.ReadAllText(file));
+                    Assert.False(form.Visible);
+                    form.Dispose();
+                }
+            }
+            finally
+            {
+                done = true;
+                churn.Join();
+            }
+            Assert.Empty(boxes);
+        }
+
+        [Fact]
+        public void AnIssueWhereTheReportWrapsStillLoadsSavesAndCloses()
+        {
+            // At this width the line breaks just after the process name, where its issue starts.
+            width = 220;
+            string file = Path.Combine(dir, "wrapped.txt");
+            Run("-C" + Plain("<Processes><P><Name>EvnoTecNoSuchProcess</Name><Message>M</Message></P></Processes>"), "-F" + file, "-A");
+
+            Assert.Contains("[NOT RUNNING] Not there.", File.ReadAllText(file));
+            Assert.Empty(boxes);
+            Assert.False(form.Visible);
         }
 
         [Fact]

@@ -1376,11 +1376,8 @@ namespace EvnoTec
                             {
                                 if (rv.Value.Part == RegistryValue.PartType.Key)
                                 {
-                                    if (rv.Value.Required)
-                                    {
-                                        IssuesList.Add(new Issue(StatusTextBox.SelectionStart, rv.Value.Message));
-                                        AppendText(StatusTextBox, Color.Red, "\t" + rv.Key + " [KEY NOT FOUND] " + GetMessageText(rv.Value.Message) + "\n");
-                                    }
+                                    AppendText(StatusTextBox, Color.Green, "\t" + rv.Key + (rv.Value.Required ? " [REQUIRED]\n" : " [OPTIONAL]\n"));
+                                    rv.Value.Found = true;
                                 }
                                 else
                                 {
@@ -1438,9 +1435,16 @@ namespace EvnoTec
         {
             foreach (Process clsProcess in Process.GetProcesses())
             {
-                if (string.Compare(clsProcess.ProcessName, name, true) == 0)
+                try
                 {
-                    return true;
+                    if (string.Compare(clsProcess.ProcessName, name, true) == 0)
+                    {
+                        return true;
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                    // The process exited after the listing: not a match.
                 }
             }
             return false;
@@ -1499,7 +1503,7 @@ namespace EvnoTec
         {
             StatusTextBox.Select(IssuesList[LastIssue].Position, 1);
             int SelStart = StatusTextBox.GetFirstCharIndexOfCurrentLine();
-            StatusTextBox.Select(SelStart, IssuesList[LastIssue].Position - SelStart);
+            StatusTextBox.Select(Math.Min(SelStart, IssuesList[LastIssue].Position), Math.Abs(IssuesList[LastIssue].Position - SelStart));
             StatusTextBox.SelectionBackColor = Control.DefaultBackColor;
             StatusTextBox.Select();
 
@@ -1509,7 +1513,7 @@ namespace EvnoTec
 
             StatusTextBox.Select(IssuesList[CurrentIssue].Position, 1);
             SelStart = StatusTextBox.GetFirstCharIndexOfCurrentLine();
-            StatusTextBox.Select(SelStart, IssuesList[CurrentIssue].Position - SelStart);
+            StatusTextBox.Select(Math.Min(SelStart, IssuesList[CurrentIssue].Position), Math.Abs(IssuesList[CurrentIssue].Position - SelStart));
             StatusTextBox.SelectionBackColor = Color.Yellow;
             StatusTextBox.Select();
         }
