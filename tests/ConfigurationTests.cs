@@ -57,17 +57,18 @@ namespace Tests
         /// Writes this session's instance of an "ICA Session" counter, making the category first.
         /// Under Mono, NextValue of a NumberOfItems counter reads the raw value, as on Windows.
         /// </summary>
-        static void SetCounter(string name, long value)
+        internal static void SetCounter(string name, long value, string session = SessionId)
         {
             if (!PerformanceCounterCategory.Exists("ICA Session"))
             {
                 CounterCreationDataCollection counters = new CounterCreationDataCollection();
                 foreach (string counter in new[] { "Output Session Line Speed", "Latency - Session Average", "Output Session Bandwidth",
-                    "Input Session Bandwidth", "Output Session Compression", "Output Printer Bandwidth", "Input Printer Bandwidth" })
+                    "Input Session Bandwidth", "Output Session Compression", "Output Printer Bandwidth", "Input Printer Bandwidth",
+                    "Output ThinWire Bandwidth", "Input ThinWire Bandwidth" })
                     counters.Add(new CounterCreationData(counter, "", PerformanceCounterType.NumberOfItems64));
                 PerformanceCounterCategory.Create("ICA Session", "", PerformanceCounterCategoryType.MultiInstance, counters);
             }
-            new PerformanceCounter("ICA Session", name, SessionId, false).RawValue = value;
+            new PerformanceCounter("ICA Session", name, session, false).RawValue = value;
         }
 
         [Fact]
@@ -111,6 +112,26 @@ namespace Tests
             Assert.Equal(-1, network.OutputBandwidthUsage);
             Assert.Equal(-1, printer.OutputBandwidthUsage);
             Assert.Null(printer.OutputBandwidthUsageHistory);
+        }
+
+        [Fact]
+        public void BranchRepeaterIsActiveOnlyWhenEverySampleStaysAbove90()
+        {
+            SetUpSession();
+            SetCounter("Output Session Compression", 95);
+            BranchRepeater repeater = new BranchRepeater();
+            for (int i = 0; i < 10; i++)
+                repeater.DetectBranchRepeater();
+            Assert.True(repeater.DetectingBranchRepeater);
+            repeater.DetectBranchRepeater();
+            Assert.False(repeater.DetectingBranchRepeater);
+            Assert.True(repeater.Active);
+
+            repeater = new BranchRepeater();
+            repeater.DetectBranchRepeater();
+            SetCounter("Output Session Compression", 90);
+            repeater.DetectBranchRepeater();
+            Assert.False(repeater.DetectingBranchRepeater || repeater.Active);
         }
 
         [Fact]

@@ -41,15 +41,7 @@ namespace Tests
 
         static void SetCounter(string name, long value)
         {
-            if (!PerformanceCounterCategory.Exists("ICA Session"))
-            {
-                CounterCreationDataCollection counters = new CounterCreationDataCollection();
-                foreach (string counter in new[] { "Output Session Line Speed", "Latency - Session Average", "Output Session Bandwidth",
-                    "Input Session Bandwidth", "Output Session Compression", "Output Printer Bandwidth", "Input Printer Bandwidth" })
-                    counters.Add(new CounterCreationData(counter, "", PerformanceCounterType.NumberOfItems64));
-                PerformanceCounterCategory.Create("ICA Session", "", PerformanceCounterCategoryType.MultiInstance, counters);
-            }
-            new PerformanceCounter("ICA Session", name, SessionId, false).RawValue = value;
+            ConfigurationTests.SetCounter(name, value, SessionId);
         }
 
         /// <summary>
@@ -96,6 +88,8 @@ namespace Tests
             SetCounter("Output Session Compression", 95);
             SetCounter("Output Printer Bandwidth", 3000);
             SetCounter("Input Printer Bandwidth", 1000);
+            SetCounter("Output ThinWire Bandwidth", 0);
+            SetCounter("Input ThinWire Bandwidth", 0);
         }
 
         static List<Form> OpenForms()
@@ -290,10 +284,45 @@ namespace Tests
             {
                 NPlot.Windows.PlotSurface2D surface = Find<NPlot.Windows.PlotSurface2D>(page, graph[0]);
                 Assert.Equal(R("BANDWIDTH_USAGE") + " (" + graph[1] + ")", surface.YAxis1.Label);
-                Bitmap bitmap = new Bitmap(surface.Width, surface.Height);
-                surface.DrawToBitmap(bitmap, new Rectangle(0, 0, surface.Width, surface.Height));
-                Assert.Contains(Enumerable.Range(0, bitmap.Width * bitmap.Height).Select(i => bitmap.GetPixel(i % bitmap.Width, i / bitmap.Width)), c => c.B > 200 && c.R < 100);
+                Assert.NotEmpty(Line(surface));
             }
+
+            // LAN needs more than 10 Mbps and at most 30 ms; below that, DSL above 1.5 Mbps, dial-up at 256 Kbps or less.
+            foreach (object[] figures in new[] { new object[] { 20000000L, 10L, "LAN_CONDITIONS" }, new object[] { 2000000L, 20L, "DSL_CONDITIONS" },
+                new object[] { 100000L, 20L, "DIALUP_CONDITIONS" } })
+            {
+                SetCounter("Output Session Line Speed", (long)figures[0]);
+                SetCounter("Latency - Session Average", (long)figures[1]);
+                Pump(2200);
+                Assert.Equal(R((string)figures[2]), navigator.CurrentIPage.Summary[0]);
+            }
+        }
+
+        /// <summary>The points of a graph drawn in its line's blue.</summary>
+        static List<Point> Line(NPlot.Windows.PlotSurface2D surface)
+        {
+            Bitmap bitmap = new Bitmap(surface.Width, surface.Height);
+            surface.DrawToBitmap(bitmap, new Rectangle(0, 0, surface.Width, surface.Height));
+            return Enumerable.Range(0, bitmap.Width * bitmap.Height).Select(i => new Point(i % bitmap.Width, i / bitmap.Width))
+                .Where(p => bitmap.GetPixel(p.X, p.Y).B > 200 && bitmap.GetPixel(p.X, p.Y).R < 100).ToList();
+        }
+
+        [Fact]
+        public void ChannelNetworkPagesGraphTheirChannelsCounters()
+        {
+            Show();
+            navigator.CurrentPage = Pages + "NetworkPage:Printer";
+            SetCounter("Output Printer Bandwidth", 6000);
+            Pump(2200);
+            // The printer's output steps up; its input stays level.
+            Assert.True(Line(Find<NPlot.Windows.PlotSurface2D>(navigator.CurrentIPage.Control, "outputGraph")).Select(p => p.Y).Distinct().Count() > 1);
+            Assert.NotEmpty(Line(Find<NPlot.Windows.PlotSurface2D>(navigator.CurrentIPage.Control, "inputGraph")));
+
+            // No graphics traffic: flat lines at zero.
+            navigator.CurrentPage = Pages + "NetworkPage:Graphics";
+            Pump(1200);
+            foreach (string graph in new[] { "outputGraph", "inputGraph" })
+                Assert.Single(Line(Find<NPlot.Windows.PlotSurface2D>(navigator.CurrentIPage.Control, graph)).Select(p => p.Y).Distinct());
         }
 
         [Fact]

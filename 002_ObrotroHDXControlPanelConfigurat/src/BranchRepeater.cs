@@ -93,7 +93,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration
 
         /// <summary>
         /// Meant to be called again and again; one sample at or below 90 decides not active, and
-        /// after 11 calls sampling stops in any case.
+        /// 11 samples all above 90 decide active.
         /// </summary>
         public void DetectBranchRepeater()
         {
@@ -122,6 +122,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration
                     // detection.
                     if (detrectingCounter > 10 && compressionCounter != null)
                     {
+                        active = true;
                         detectingBranchRepeater = false;
                         compressionCounter.Close();
                         compressionCounter = null;

@@ -192,9 +192,10 @@ namespace NPlot.Windows
             if (area.Width <= 0 || area.Height <= 0)
                 return;
 
+            // The frame first, so a line at the axis' minimum shows on it.
+            g.DrawRectangle(Pens.Black, area.X, area.Y, area.Width, area.Height);
             foreach (IDrawable d in drawables)
                 d.Draw(g, area, XAxis1, YAxis1);
-            g.DrawRectangle(Pens.Black, area.X, area.Y, area.Width, area.Height);
 
             for (int i = 0; i <= Axis.Ticks; i++)
             {
