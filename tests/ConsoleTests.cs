@@ -17,6 +17,7 @@ using Obrotro.HDX.ControlPanel.Console.Controls;
 using Obrotro.HDX.ControlPanel.Console.Pages;
 using VC = Obrotro.HDX.ControlPanel.Configuration.VC;
 using Xunit;
+using ConfigurationRes = Obrotro.HDX.ControlPanel.Configuration.Properties.Resources;
 
 namespace Tests
 {
@@ -56,7 +57,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("HDX_SESSION_PROTOCOL", protocol);
             Environment.SetEnvironmentVariable("HDX_CHANNELS", "CTXCPM ,CTXMM  ,CTXFLSH,CTXTW  ,CTXSCRD,CTXGUSB");
             Environment.SetEnvironmentVariable("HDX_WINDOWS", "ObrotroToroWindowClass|Toro");
-            Environment.SetEnvironmentVariable("HDX_READERS", "Card Reader|3B8F8001");
+            Environment.SetEnvironmentVariable("HDX_READERS", "Card Reader|3B8F8001;Empty Reader|");
             Key(@"Software\Obrotro\XenApp").SetValue("Version", version);
             Key(@"Software\Obrotro\Ica\Session\" + SessionId + @"\Connection").SetValue("ClientVersion", "12.1.0.30");
             RegistryKey audio = Key(@"Software\Obrotro\Ica\Session\" + SessionId + @"\Audio");
@@ -198,6 +199,32 @@ namespace Tests
 
             Assert.Single(boxes);
             Assert.Contains(R(text, text == "FAIL_TO_INIT" ? "" : version), boxes[0]);
+        }
+
+        [Theory]
+        [InlineData("10,2,152,26", "INSTALLED")]
+        [InlineData("9,0,45,0", "FLASH_PLAYER_NEED_UPGRADE")]
+        [InlineData(null, "NOT_INSTALLED")]
+        public void FlashPlayerRowFollowsTheRecordedPlayer(string recorded, string text)
+        {
+            SetUpSession();
+            RegistryKey player = Key(@"SOFTWARE\Macromedia\FlashPlayer");
+            if (recorded == null)
+                player.DeleteValue("CurrentVersion", false);
+            else
+                player.SetValue("CurrentVersion", recorded);
+            // The version checker reads it in its own process.
+            player.Flush();
+
+            ConfigManager manager = new ConfigManager();
+            try
+            {
+                Assert.Equal(string.Format(ConfigurationRes.ResourceManager.GetString(text), 9), manager.Flash.Attributes[ConfigurationRes.FLASH_PLAYER]);
+            }
+            finally
+            {
+                manager.Close();
+            }
         }
 
         [Fact]
@@ -422,6 +449,9 @@ namespace Tests
             Assert.Contains("3B 8F 80 01", Find<TextBox>(form, "smartCardResults").Text);
             Click(Find<LinkLabel>(form, "doTransaction"));
             Assert.Contains("90 00", Find<TextBox>(form, "smartCardResults").Text);
+            // Choosing the other reader clears the results of the first.
+            Find<ComboBox>(form, "selectReaderComboBox").SelectedIndex = 1;
+            Assert.Equal("", Find<TextBox>(form, "smartCardResults").Text);
             // Advanced: each link shows what its command gives for the reader and provider chosen,
             // the card in the reader holding an exchange key.
             CspParameters card = new CspParameters(1, Provider, @"\\.\Card Reader\");

@@ -75,6 +75,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
                     InitShakeWindowFunctionality();
                     InitLatencyThresholdCheck();
                     InitServerSideContentFetching();
+                    CheckFlashPlayer();
                     GetFlashPlayer();
                 }
             }
@@ -188,13 +189,13 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
         {
             try
             {
-                ProcessStartInfo procStartInfo = new ProcessStartInfo("Resources\\FlashVersionChecker.exe");
+                ProcessStartInfo procStartInfo = new ProcessStartInfo(System.IO.Path.Combine("Resources", "FlashVersionChecker.exe"));
                 Process proc = new Process();
                 proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 proc.StartInfo.RedirectStandardOutput = true;
                 proc.StartInfo.UseShellExecute = false;
                 proc.StartInfo.CreateNoWindow = true;
-                proc.StartInfo.FileName = "Resources\\FlashVersionChecker.exe";
+                proc.StartInfo.FileName = System.IO.Path.Combine("Resources", "FlashVersionChecker.exe");
 
                 proc.Start();
                 // Blocks with no timeout until the checker exits; its exit code is read as the

@@ -339,6 +339,7 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
             this.selectReaderComboBox.Name = "selectReaderComboBox";
             this.selectReaderComboBox.Size = new System.Drawing.Size(323, 21);
             this.selectReaderComboBox.TabIndex = 59;
+            this.selectReaderComboBox.SelectedIndexChanged += new System.EventHandler(this.selectReaderComboBox_SelectedIndexChanged);
             // 
             // SmartCardPage
             // 
