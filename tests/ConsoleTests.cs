@@ -320,7 +320,8 @@ namespace Tests
             {
                 SetCounter("Output Session Line Speed", (long)figures[0]);
                 SetCounter("Latency - Session Average", (long)figures[1]);
-                Pump(2200);
+                // Collected, merged on one tick, summed up on the next.
+                Pump(3200);
                 Assert.Equal(R((string)figures[2]), navigator.CurrentIPage.Summary[0]);
             }
         }
@@ -340,7 +341,7 @@ namespace Tests
             Show();
             navigator.CurrentPage = Pages + "NetworkPage:Printer";
             SetCounter("Output Printer Bandwidth", 6000);
-            Pump(2200);
+            Pump(3200);
             // The printer's output steps up; its input stays level.
             Assert.True(Line(Find<NPlot.Windows.PlotSurface2D>(navigator.CurrentIPage.Control, "outputGraph")).Select(p => p.Y).Distinct().Count() > 1);
             Assert.NotEmpty(Line(Find<NPlot.Windows.PlotSurface2D>(navigator.CurrentIPage.Control, "inputGraph")));
