@@ -212,6 +212,31 @@ namespace Tests
             manager.Close();
         }
 
+        [Fact]
+        public void ShakingWithoutTheFlashChannelDoesNotThrow()
+        {
+            SetUpSession();
+            Environment.SetEnvironmentVariable("HDX_CHANNELS", "CTXCPM ");
+
+            ConfigManager manager = new ConfigManager();
+
+            Assert.False(manager.Flash.Present);
+            manager.Flash.ShakeWindows();
+            manager.Close();
+        }
+
+        [Fact]
+        public void AChannelThatIsPresentHandsOnItsData()
+        {
+            SetUpSession();
+            Environment.SetEnvironmentVariable("HDX_CHANNEL_DATA_CTXFLSH", "v2");
+            byte[] details;
+
+            Assert.True(CtxWsApiInterop.IsVCPresent("CTXFLSH", out details));
+            Assert.Equal(new byte[] { (byte)'v', (byte)'2' }, details);
+            Assert.False(CtxWsApiInterop.IsVCPresent("CTXNONE", out details));
+        }
+
         [Theory]
         [InlineData(1, true, 65536f)]
         [InlineData(0, false, null)]

@@ -92,6 +92,8 @@ namespace Obrotro.HDX.ControlPanel.Configuration
 					value = registry.GetValue("DomainName");
 					if (value != null)
 						domainName = value.ToString();
+
+					registry.Close();
 				}
 
                 Trace.WriteLine("Client version : " + version + "name: " + name + " productId : " +

@@ -57,7 +57,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration
                 if (averageLatency != null)
                 {
                     curAverageLatency = averageLatency.NextValue();
-                    Trace.WriteLine(" curLineSpeed " + curLineSpeed);
+                    Trace.WriteLine(" curAverageLatency " + curAverageLatency);
                 }
 
                 // The histories take the channel history length so session and channel graphs line
@@ -284,7 +284,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration
 
         /// <summary>
         /// Each pending sample replaces the oldest history point, so every list keeps the length
-        /// set in the constructor.
+        /// set in the constructor; a list left short by a failed first reading grows until full.
         /// </summary>
         public void MergeNewDataPoints()
         {
@@ -292,25 +292,29 @@ namespace Obrotro.HDX.ControlPanel.Configuration
             {
                 while (newLineSpeedHistory.Count > 0)
                 {
-                    lineSpeedHistory.RemoveAt(0);
+                    if (lineSpeedHistory.Count >= Obrotro.HDX.ControlPanel.Configuration.VC.VirtualChannel.NumberOfPerformanceDataPoints)
+                        lineSpeedHistory.RemoveAt(0);
                     lineSpeedHistory.Add(newLineSpeedHistory.Dequeue());
                 }
 
                 while (newAverageLatencyHistory.Count > 0)
                 {
-                    averageLatencyHistory.RemoveAt(0);
+                    if (averageLatencyHistory.Count >= Obrotro.HDX.ControlPanel.Configuration.VC.VirtualChannel.NumberOfPerformanceDataPoints)
+                        averageLatencyHistory.RemoveAt(0);
                     averageLatencyHistory.Add(newAverageLatencyHistory.Dequeue());
                 }
 
                 while (newOutputSessionBandwidthHistory.Count > 0)
                 {
-                    outputSessionBandwidthHistory.RemoveAt(0);
+                    if (outputSessionBandwidthHistory.Count >= Obrotro.HDX.ControlPanel.Configuration.VC.VirtualChannel.NumberOfPerformanceDataPoints)
+                        outputSessionBandwidthHistory.RemoveAt(0);
                     outputSessionBandwidthHistory.Add(newOutputSessionBandwidthHistory.Dequeue());
                 }
 
                 while (newInputSessionBandwidthHistory.Count > 0)
                 {
-                    inputSessionBandwidthHistory.RemoveAt(0);
+                    if (inputSessionBandwidthHistory.Count >= Obrotro.HDX.ControlPanel.Configuration.VC.VirtualChannel.NumberOfPerformanceDataPoints)
+                        inputSessionBandwidthHistory.RemoveAt(0);
                     inputSessionBandwidthHistory.Add(newInputSessionBandwidthHistory.Dequeue());
                 }
             }
@@ -380,7 +384,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration
 
                     break;
                 }
-                else if (item.LocalEndPoint.Port == 1494 &&  !(item.LocalEndPoint.Address == item.RemoteEndPoint.Address))
+                else if (item.LocalEndPoint.Port == 1494 &&  !item.LocalEndPoint.Address.Equals(item.RemoteEndPoint.Address))
                 {
                     Trace.WriteLine("DetectIfCGPActive " + item.LocalEndPoint.Port);
 

@@ -1,13 +1,13 @@
 // Stand-in for System.Management.ManagementObject: one WMI instance, either found by a
 // ManagementObjectSearcher or named by a path such as win32_logicaldisk.deviceid="C:" and
-// read by Get(). Its properties are read through the indexer.
+// read by Get(). Its properties are read through the indexer; it holds nothing to release.
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 namespace System.Management
 {
-    public class ManagementObject
+    public class ManagementObject : IDisposable
     {
         string path;
         Dictionary<string, object> properties;
@@ -40,6 +40,10 @@ namespace System.Management
         public object this[string propertyName]
         {
             get { return properties[propertyName]; }
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

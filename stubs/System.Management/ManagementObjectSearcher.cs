@@ -2,7 +2,7 @@
 // ManagementObjectSearcher, ManagementObjectCollection). A query "SELECT * FROM <class>
 // [WHERE ...]" returns the class's instances from WmiClasses that meet its WHERE clause:
 // conditions "prop like 'pattern'" (% and _ wildcards) or "prop = 'x'", joined by AND,
-// compared without regard to case as WMI does.
+// compared without regard to case as WMI does. Searchers and collections hold nothing to release.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,7 +24,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         string query;
 
@@ -52,6 +52,10 @@ namespace System.Management
             return new ManagementObjectCollection(found);
         }
 
+        public void Dispose()
+        {
+        }
+
         static bool Meets(Dictionary<string, object> instance, string where)
         {
             if (where.Trim().Length == 0)
@@ -77,7 +81,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         List<ManagementObject> objects;
 
@@ -89,6 +93,10 @@ namespace System.Management
         public IEnumerator GetEnumerator()
         {
             return objects.GetEnumerator();
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

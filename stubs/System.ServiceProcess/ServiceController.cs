@@ -1,5 +1,5 @@
 // Stand-in for the Windows service manager as System.ServiceProcess.ServiceController shows it, with
-// the members the Configuration library calls (constructor by name, ServiceName, Status). A service
+// the members the Configuration library calls (constructor by name, ServiceName, Status, Close). A service
 // exists when HKLM\SYSTEM\CurrentControlSet\Services\<name> is recorded, and its status is that key's
 // string value "Status" (a ServiceControllerStatus name); an unknown service throws
 // InvalidOperationException, as on Windows.
@@ -43,6 +43,11 @@ namespace System.ServiceProcess
                 using (RegistryKey key = OpenService())
                     return (ServiceControllerStatus)Enum.Parse(typeof(ServiceControllerStatus), (string)key.GetValue("Status"));
             }
+        }
+
+        // Each read opens and closes the service's key, so there is no handle left to close.
+        public void Close()
+        {
         }
 
         RegistryKey OpenService()

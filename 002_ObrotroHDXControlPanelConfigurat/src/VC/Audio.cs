@@ -37,6 +37,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
 				// the end of the output stream, so every line has been handled before the codec
 				// check below.
 				ctxAudioPerf.WaitForExit();
+				ctxAudioPerf.Close();
 
 				// The audio channel counts as enabled only if the tool reported a codec in use.
 				if ( Attributes.ContainsKey( Properties.Resources.AUDIO_OUTPUT_CODEC ) )

@@ -44,7 +44,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
         bool supportsSSCF = false;
         List<string> serverSideContentFetching = new List<string>();
         PerformanceCounter averageLatency;
-        List<IntPtr> FlashWindows;
+        List<IntPtr> FlashWindows = new List<IntPtr>();
         uint toroMessage;
         /// <summary>
         /// Session latency above this many milliseconds is reported as high, e.g. 45 gives "High
@@ -110,6 +110,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
                     Attributes[Resources.IE_COMPATIBLE] = string.Format(Resources.IE_COMPATIBLE_MESSAGE_ERROR, major);
                 else
                     Attributes[Resources.IE_COMPATIBLE] = string.Format(Resources.IE_COMPATIBLE_MESSAGE, major);
+                rk2.Close();
             }
             catch
             {
@@ -135,6 +136,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
                 {
                     enabled = false;
                 }
+                key.Close();
             }
         }
 
@@ -160,10 +162,12 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
                     Attributes[Resources.FLASH_SERVER_SIDE_CONTENT_FETCHING] = Resources.NOT_CONFIGURED;
                 }
 
+                if (key != null)
+                    key.Close();
             }
             catch
             {
-                Attributes[Resources.IE_COMPATIBLE] = Resources.IE_COMPATIBLE_MESSAGE_UNKNOWN;
+                Attributes[Resources.FLASH_SERVER_SIDE_CONTENT_FETCHING] = Resources.UNKNOWN;
             }
 
 
@@ -234,6 +238,7 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
                 string keyPath = "Typelib\\{D27CDB6B-AE6D-11CF-96B8-444553540000}\\1.0\\0\\win32";
                 RegistryKey rk = Registry.ClassesRoot.OpenSubKey(keyPath);
                 string fileName = (string)rk.GetValue(null);// default value
+                rk.Close();
 
                 FileVersionInfo fileInfo = FileVersionInfo.GetVersionInfo(fileName);
                 string versionStr = fileInfo.ProductVersion;
@@ -358,19 +363,21 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
 
         /// <summary>
         /// Sends the registered message to each Flash window found now; SendMessage waits for each
-        /// window to handle it while vcLock is held.
+        /// window to handle it after vcLock is released, so a hung window blocks no other getter.
         /// </summary>
         public void ShakeWindows()
         {
+            List<IntPtr> windows;
 
             lock (vcLock)
             {
                 FlashWindows.Clear();
                 EnumWindows(EnumWindowCallBack, 0);
-                foreach (IntPtr hWnd in FlashWindows)
-                {
-                    SendMessage(hWnd, toroMessage, 0, 0);
-                }
+                windows = new List<IntPtr>(FlashWindows);
+            }
+            foreach (IntPtr hWnd in windows)
+            {
+                SendMessage(hWnd, toroMessage, 0, 0);
             }
 
         }

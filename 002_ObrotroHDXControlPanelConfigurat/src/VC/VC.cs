@@ -75,9 +75,9 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
                         outputCounterDataMax = -1;
 
 
-                    // Histories must hold exactly NumberOfPerformanceDataPoints entries, because
-                    // MergeNewDataPoints removes one entry for each one it adds and Last() needs
-                    // at least one.
+                    // Histories start with NumberOfPerformanceDataPoints entries, because
+                    // MergeNewDataPoints removes one entry for each one it adds to a full history
+                    // and Last() needs at least one.
                     for (int y = 0; y < NumberOfPerformanceDataPoints; y++)
                     {
                         inputCounterData.Add(inputCounterDataMax);
@@ -345,7 +345,8 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
 
         /// <summary>
         /// Shifts each history left by one for every pending sample, keeping its length fixed;
-        /// merging 3 samples into 120 points drops the 3 oldest.
+        /// merging 3 samples into 120 points drops the 3 oldest. A history left short by a failed
+        /// first reading in Init grows until it is full.
         /// </summary>
         public virtual void MergeNewDataPoints()
         {
@@ -353,13 +354,15 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
             {
                 while (outputCounterNewData.Count > 0)
                 {
-                    outputCounterData.RemoveAt(0);
+                    if (outputCounterData.Count >= NumberOfPerformanceDataPoints)
+                        outputCounterData.RemoveAt(0);
                     outputCounterData.Add(outputCounterNewData.Dequeue());
                 }
 
                 while (inputCounterNewData.Count > 0)
                 {
-                    inputCounterData.RemoveAt(0);
+                    if (inputCounterData.Count >= NumberOfPerformanceDataPoints)
+                        inputCounterData.RemoveAt(0);
                     inputCounterData.Add(inputCounterNewData.Dequeue());
                 }
             }
@@ -384,6 +387,12 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
                 {
                     inputCounter.Close();
                     inputCounter = null;
+                }
+
+                if (vcService != null)
+                {
+                    vcService.Close();
+                    vcService = null;
                 }
             }
         }
@@ -433,6 +442,9 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
                     Attributes[Properties.Resources.BANDWIDTH_ALLOWED] = new BandwidthNumber((long)(((int)val) * 1024));
             }
 
+            if (sPKey != null)
+                sPKey.Close();
+
             needToScanPrinters = false;
         }
 
@@ -446,11 +458,14 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
             {
                 Dictionary<string, ManagementObject> result = new Dictionary<string, ManagementObject>();
                 ManagementObjectSearcher mos = new ManagementObjectSearcher("root\\CIMV2", "Select * from Win32_Printer where Comment like '%Client Printer%'");
+                ManagementObjectCollection printers = mos.Get();
 
-                foreach (ManagementObject mo in mos.Get())
+                foreach (ManagementObject mo in printers)
                 {
                     result.Add((string)mo["Caption"], mo);
                 }
+                printers.Dispose();
+                mos.Dispose();
 
                 return result;
             }
@@ -473,11 +488,15 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
 
                     // One match is enough to report installed, so the loop stops at the first
                     // driver.
-                    foreach (ManagementObject driver in mos.Get())
+                    ManagementObjectCollection drivers = mos.Get();
+                    foreach (ManagementObject driver in drivers)
                     {
                         Attributes[Properties.Resources.UNIVERSAL_PRINT_DRIVER] = Properties.Resources.INSTALLED;
+                        driver.Dispose();
                         break;
                     }
+                    drivers.Dispose();
+                    mos.Dispose();
 
                     needToScanPrinters = true;
                 }
