@@ -185,9 +185,14 @@ namespace Tests
         public void KeyEntriesReportAFoundKeyAndAMissingOne()
         {
             Run("-C" + Plain("<Registry><R><Name>HKEY_LOCAL_MACHINE\\SOFTWARE\\EvnoTecTest</Name><Part>Key</Part><Message>M</Message></R>" +
-                "<R><Name>HKEY_LOCAL_MACHINE\\SOFTWARE\\EvnoTecNoSuchKey</Name><Part>Key</Part><Message>M</Message></R></Registry>"));
+                "<R><Name>HKEY_LOCAL_MACHINE\\SOFTWARE\\EvnoTecNoSuchKey</Name><Part>Key</Part><Message>M</Message></R>" +
+                // A key whose context is only set later in the first pass is met by the direct look-up: its operation runs there.
+                "<R><Name>HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft</Name><Part>Key</Part><Context>Later</Context><Operation>SetContextVariable</Operation><Argument>Seen</Argument></R>" +
+                "<R><Operation>TestAndSetContextVariable</Operation><Argument1>Never</Argument1><Argument2>Later</Argument2></R></Registry>"));
 
             Assert.Contains("\tHKEY_LOCAL_MACHINE\\SOFTWARE\\EvnoTecTest [REQUIRED]\n", Report);
+            Assert.Contains("\tHKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft [REQUIRED]\n", Report);
+            Assert.Contains(",Later,Seen\n", Report);
             Assert.Contains("\tHKEY_LOCAL_MACHINE\\SOFTWARE\\EvnoTecNoSuchKey [KEY NOT FOUND] Not there.\n", Report);
             Assert.Single(Field<ListView>("IssuesListView").Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == "Warning");
             Assert.StartsWith("1 total issue(s) were detected:", boxes.Single());

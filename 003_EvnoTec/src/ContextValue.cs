@@ -126,6 +126,10 @@ namespace EvnoTec
             if ((Context == null) && (m_Contexts.Count == 0))
                 return true;
 
+            // A null Context does not match a value that has context names.
+            if (Context == null)
+                return false;
+
             MatchCount = 0;
 
             // Loop through all the elements in the context and find out whether they exist in this

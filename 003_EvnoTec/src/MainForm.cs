@@ -408,6 +408,7 @@ namespace EvnoTec
             }
             catch(Exception exception)
             { 
+                ProgressDialog.Close();
                 MessageBox.Show(exception.Message, Application.ProductName, MessageBoxButtons.OK);
             }
         }
@@ -679,7 +680,7 @@ namespace EvnoTec
             try
             {
                 FileInfo fileInfo = new FileInfo(Filename);
-                box.AppendText("\t" + Filename + ", " + fileInfo.Length.ToString() + ", " + fileInfo.CreationTime.ToShortDateString());
+                box.AppendText(", " + fileInfo.Length.ToString() + ", " + fileInfo.CreationTime.ToShortDateString());
                 FileVersionInfo version = FileVersionInfo.GetVersionInfo(Filename);
                 box.AppendText(", " + version.FileVersion + ", " + version.ProductVersion);
             }
@@ -931,6 +932,7 @@ namespace EvnoTec
                     if (registryKey != null)
                     {
                         AppendSubKey(registryKey, Tabs + 1);
+                        registryKey.Close();
                     }
                 }
                 catch (Exception exception)
@@ -1307,6 +1309,7 @@ namespace EvnoTec
                             else
                             {
                                 AppendSubKey(ParentRegistryKey, 1);
+                                ParentRegistryKey.Close();
                             }
                         }
                     }
@@ -1378,6 +1381,7 @@ namespace EvnoTec
                                 {
                                     AppendText(StatusTextBox, Color.Green, "\t" + rv.Key + (rv.Value.Required ? " [REQUIRED]\n" : " [OPTIONAL]\n"));
                                     rv.Value.Found = true;
+                                    PerformOperation(rv.Value, null);
                                 }
                                 else
                                 {
@@ -1615,8 +1619,10 @@ namespace EvnoTec
                 // With no resolver, external DTDs or entities referenced by the file are not
                 // fetched.
                 xmlDoc.XmlResolver = null;
-                FileStream fileStream = new FileStream(Filename, FileMode.Open, FileAccess.Read);
-                xmlDoc.Load(fileStream);
+                using (FileStream fileStream = new FileStream(Filename, FileMode.Open, FileAccess.Read))
+                {
+                    xmlDoc.Load(fileStream);
+                }
 
                 XmlNodeList VariablesList = xmlDoc.GetElementsByTagName("Variables");
                 if (VariablesList.Count > 0)
