@@ -294,6 +294,14 @@ namespace Tests
             home.PerformClick();
             Assert.Same(navigator.HomePage, navigator.CurrentIPage);
             Assert.True(back.Enabled);
+
+            // Going to a page or home after Back ends the forward history.
+            back.PerformClick();
+            Click(Find<LinkLabel>(navigator.CurrentIPage.Control, "printingPerf"));
+            Assert.False(forward.Enabled);
+            back.PerformClick();
+            home.PerformClick();
+            Assert.False(forward.Enabled);
         }
 
         [Fact]
@@ -357,6 +365,16 @@ namespace Tests
         public void EachPageShowsItsContent()
         {
             Show();
+            // A session that starts with no printer or device mapped: the message in place of the list.
+            Registry.LocalMachine.DeleteSubKeyTree(@"SYSTEM\CurrentControlSet\Control\Print\Printers");
+            Registry.LocalMachine.DeleteSubKeyTree(@"SYSTEM\CurrentControlSet\Enum\USB");
+            foreach (string[] page in new[] { new[] { "PrinterPage", "mappedPrinters" }, new[] { "USB", "mappedUSBs" } })
+            {
+                navigator.CurrentPage = Pages + page[0];
+                Pump(1200);
+                Assert.True(Find<Label>(form, "mappedErrorLabel").Visible && !Find<ListBox>(form, page[1]).Visible, page[0]);
+            }
+            SetUpSession();
             Pump(1500);
             foreach (string[] page in new[] {
                 new[] { "AudioPage", "Vorbis", R("AUDIO_BITRATE_SUMMARY", "") },
@@ -438,6 +456,9 @@ namespace Tests
             killer.Join();
             Assert.EndsWith(" -C" + Path.Combine("Resources", "System_Verifier", "flash.ctv") + " ", verifier);
 
+            // A fallback list change reported before that page has a window is no error.
+            typeof(FlashDynamicFallBack).GetMethod("HandleEvent", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Page.CreatePage("FlashDynamicFallBack", null, navigator, (ConfigManager)Field(form, "configManager")), new object[] { null, null });
             // Dynamic fallback: Clear empties the list.
             navigator.CurrentPage = Pages + "FlashDynamicFallBack";
             ClosingBoxes(() => Find<Button>(form, "clearButton").PerformClick());

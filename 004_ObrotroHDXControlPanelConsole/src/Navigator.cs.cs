@@ -88,14 +88,14 @@ namespace Obrotro.HDX.ControlPanel.Console
                     else
                         page = homePage;
 
-                    // Setting the page directly does not clear forward history, so Forward can
-                    // still return an older page.
+                    // Going to a page ends the forward history, as in a browser.
+                    forwardHistory.Clear();
                     history.Push(page);
 
                     if (Navigate != null)
                         Navigate(page);
                 }
-                catch (Exception)
+                catch (KeyNotFoundException)
                 {
                     MessageBox.Show(String.Format(Resources.PAGE_DOESNOT_EXIST, value),
                         Resources.APPNAME, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -187,8 +187,9 @@ namespace Obrotro.HDX.ControlPanel.Console
         /// </summary>
         public void GoHome()
         {
-            // Going home is a normal push. It does not clear history, so Back returns to the page
-            // shown before.
+            // Going home is a normal push that ends the forward history. It does not clear history,
+            // so Back returns to the page shown before.
+            forwardHistory.Clear();
             history.Push(homePage);
 
             if (Navigate != null)

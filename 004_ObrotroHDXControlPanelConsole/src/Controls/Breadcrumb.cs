@@ -24,7 +24,12 @@ namespace Obrotro.HDX.ControlPanel.Console.Controls
         /// </summary>
         public void UpdateLinks(IPage page)
         {
+            // The links and separators shown so far are disposed once taken off.
+            Control[] shown = new Control[flowPanel.Controls.Count];
+            flowPanel.Controls.CopyTo(shown, 0);
             flowPanel.Controls.Clear();
+            foreach (Control control in shown)
+                control.Dispose();
 
             IPage parent = page.Parent;
             if (parent == null)

@@ -154,11 +154,13 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
 
         /// <summary>
         /// WMI raises events on a worker thread, so the list box is refreshed through Invoke on the
-        /// UI thread.
+        /// UI thread. Before the page has a window there is nothing to invoke on; showing the page
+        /// refreshes the list.
         /// </summary>
         private void HandleEvent(object sender, EventArrivedEventArgs e)
         {
-            Invoke(new updateListBoxDelegate(UpdateListbox));
+            if (IsHandleCreated)
+                Invoke(new updateListBoxDelegate(UpdateListbox));
         }
 
         /// <summary>
@@ -188,6 +190,7 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
                         key.DeleteValue(name, false);
                     }
                 }
+                if (key != null) key.Close();
                 // The second location is cleared even when the first key was missing. An exception
                 // in the first part skips it.
                 key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\InternetRegistry\REGISTRY\USER\" + currentUser.User.Value + @"\Software\Obrotro\HdxMediaStreamForFlash\Server\PseudoServer\DynamicBlacklist", true);
@@ -199,6 +202,7 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
                         key.DeleteValue(name, false);
                     }
                 }
+                if (key != null) key.Close();
             }
             catch (Exception e)
             {
@@ -221,6 +225,7 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
                     {
                         urlList.Items.Add(name);
                     }
+                    key.Close();
                 }
                 key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\InternetRegistry\REGISTRY\USER\" + currentUser.User.Value + @"\Software\Obrotro\HdxMediaStreamForFlash\Server\PseudoServer\DynamicBlacklist", false);
                 if (key != null)
@@ -230,6 +235,7 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
                     {
                         urlList.Items.Add(name);
                     }
+                    key.Close();
                 }
                 // Clear is disabled when both keys are missing or empty.
                 clearButton.Enabled = urlList.Items.Count > 0;
@@ -243,6 +249,7 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
         protected override void DisposeImpl()
         {
             WatcherStop();
+            if (currentUser != null) currentUser.Dispose();
         }
 
         /// <summary>

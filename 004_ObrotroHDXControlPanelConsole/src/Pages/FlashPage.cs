@@ -134,6 +134,7 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
             // Blocks the UI thread until the verifier exits, so the console stops responding
             // meanwhile.
             runVerifier.WaitForExit();
+            runVerifier.Close();
         }
 
         private void flashPerf_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)

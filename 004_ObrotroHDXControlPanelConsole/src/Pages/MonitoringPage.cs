@@ -153,14 +153,14 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
 
             summary[1] = String.Format(Resources.LATENCY_SUMMARY, latency);
             // The usage ratio is capped at 1 when usage exceeds the estimate. With both values
-            // zero, the float division 0/0 yields NaN.
+            // zero, the usage is 0 rather than the NaN of 0/0.
             if (bandwidth_usage > est_bandwidth)
             {
                 summary[2] = String.Format(Resources.BANDWIDTH_USAGE_SUMMARY, 1);
             }
             else
             {
-                summary[2] = String.Format(Resources.BANDWIDTH_USAGE_SUMMARY, bandwidth_usage / est_bandwidth);
+                summary[2] = String.Format(Resources.BANDWIDTH_USAGE_SUMMARY, est_bandwidth > 0 ? bandwidth_usage / est_bandwidth : 0f);
             }
             // The text summary is updated even when the page is detached, but graphs and labels
             // are touched only while it has a parent.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Management;
 using System.Windows.Forms;
 
@@ -35,8 +36,10 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
         {
             InitializeComponent();
 
-            // The empty-list message is hidden until the timer finds zero printers.
-            mappedErrorLabel.Visible = false;
+            // The list starts empty, so its message is shown in its place until the timer finds
+            // printers.
+            mappedErrorLabel.Visible = true;
+            mappedPrinters.Visible = false;
 
             weight = 10;
         }
@@ -114,14 +117,14 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
 
                     Dictionary<string, ManagementObject> printers = configManager.Printer.MappedPrinters;
 
-                    // Rebuilding happens only when the count changes; a rename that keeps the
-                    // count the same is not picked up.
-                    if (mappedPrinters.Items.Count != printers.Keys.Count)
+                    // Rebuilding happens whenever the names change, so a rename that keeps the
+                    // count the same is picked up too.
+                    if (!mappedPrinters.Items.Cast<string>().SequenceEqual(printers.Keys))
                     {
                         if (printers.Count == 0)
                         {
                             // This also overwrites the disabled text at index 1 whenever the
-                            // counts differ.
+                            // names differ.
                             summary[1] = Resources.NO_MAPPED_PRINTERS;
                         }
                         else if (printers.Count == 1)

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Obrotro.HDX.ControlPanel.Configuration.VC;
 using Obrotro.HDX.ControlPanel.Console.Properties;
@@ -138,6 +139,8 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
         public USB()
         {
             InitializeComponent();
+            // The list starts empty, so only its message shows until the timer finds devices.
+            mappedUSBs.Visible = false;
         }
 
 
@@ -224,9 +227,9 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
             vcProperties.Update(configManager.USB);
 
             var temp = configManager.USB.MappedUSBs;
-            // The list is rebuilt only when the device count changes, so swapping one device for
-            // another at the same count leaves the old names shown.
-            if (mappedUSBs.Items.Count != temp.Keys.Count)
+            // The list is rebuilt only when the device names change, so swapping one device for
+            // another at the same count is shown too.
+            if (!mappedUSBs.Items.Cast<string>().SequenceEqual(temp.Keys))
             {
                 mappedUSBs.Items.Clear();
 
