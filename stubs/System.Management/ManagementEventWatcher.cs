@@ -2,6 +2,7 @@
 // EventArrivedEventHandler, EventArrivedEventArgs) for "SELECT * FROM RegistryTreeChangeEvent WHERE
 // Hive = '...' AND RootPath = '...'": once started, the watcher polls the key tree under Hive\RootPath
 // (its subkeys and values) and raises EventArrived on a worker thread whenever it has changed.
+// Disposing it stops the polling.
 using System;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -29,7 +30,7 @@ namespace System.Management
 
     public delegate void EventArrivedEventHandler(object sender, EventArrivedEventArgs e);
 
-    public class ManagementEventWatcher
+    public class ManagementEventWatcher : IDisposable
     {
         WqlEventQuery query;
         ManualResetEvent stopped;
@@ -74,6 +75,11 @@ namespace System.Management
                 stopped.Set();
                 stopped = null;
             }
+        }
+
+        public void Dispose()
+        {
+            Stop();
         }
 
         string Snapshot()

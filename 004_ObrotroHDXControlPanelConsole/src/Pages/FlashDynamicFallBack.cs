@@ -249,6 +249,8 @@ namespace Obrotro.HDX.ControlPanel.Console.Pages
         protected override void DisposeImpl()
         {
             WatcherStop();
+            if (watcher1 != null) watcher1.Dispose();
+            if (watcher2 != null) watcher2.Dispose();
             if (currentUser != null) currentUser.Dispose();
         }
 
