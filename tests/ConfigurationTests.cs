@@ -80,11 +80,12 @@ namespace Tests
             CompilerParameters options = new CompilerParameters(new[] { "System.dll", typeof(Network).Assembly.Location }, "NoCounters.exe");
             options.GenerateExecutable = true;
             Assert.False(new CSharpCodeProvider().CompileAssemblyFromSource(options, "using Obrotro.HDX.ControlPanel.Configuration; using Obrotro.HDX.ControlPanel.Configuration.VC;"
-                + " class P { static void Main() { Network n = new Network(); Printer p = new Printer(); System.Console.Write(n.EstimatedLatency + \" \" + p.OutputBandwidthUsage"
-                + " + \" \" + (p.InputBandwidthUsageHistory == null) + \" \" + p.Present); } }").Errors.HasErrors);
+                + " class P { static void Main() { Network n = new Network(); Printer p = new Printer(); BranchRepeater b = new BranchRepeater(); b.DetectBranchRepeater();"
+                + " System.Console.Write(n.EstimatedLatency + \" \" + p.OutputBandwidthUsage + \" \" + (p.InputBandwidthUsageHistory == null) + \" \" + p.Present"
+                + " + \" \" + (b.DetectingBranchRepeater || b.Active)); } }").Errors.HasErrors);
             Process program = Process.Start(new ProcessStartInfo("mono", "NoCounters.exe") { UseShellExecute = false, RedirectStandardOutput = true });
 
-            Assert.Equal("-1 -1 True True", program.StandardOutput.ReadToEnd());
+            Assert.Equal("-1 -1 True True False", program.StandardOutput.ReadToEnd());
         }
 
         [Fact]
