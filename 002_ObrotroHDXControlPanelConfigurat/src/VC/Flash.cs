@@ -87,8 +87,6 @@ namespace Obrotro.HDX.ControlPanel.Configuration.VC
 
         void InitShakeWindowFunctionality()
         {
-            if (FlashWindows == null)
-                FlashWindows = new List<IntPtr>();
             // Returns the same message id for the same name across processes, which lets Flash
             // windows in other processes recognise the shake request.
             toroMessage = RegisterWindowMessage("TORO_HDXFLASH_SHAKEWINDOWS");
